@@ -232,7 +232,7 @@ public static class CarItemsXmlFunctions {
         return items;
     }
 
-    public static void AddOwnedItem(string id, int qty)
+    public static void AddOwnedItem(string id, int qty = 1)
     {
         // Null or empty ids are ignored and nothing is saved.
         if (id == null || id.Length == 0) return;

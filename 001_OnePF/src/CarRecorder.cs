@@ -81,9 +81,8 @@ public class CarRecorder : MonoBehaviour {
     {
         if(replay != null && Playing)
         {
-            // Stops one value short of the end, so the last recorded pair is never applied; at the
-            // end the car keeps the last applied input.
-            if (playPosition < replay.SteerValues.Count - 1)
+            // At the end the car keeps the last applied input.
+            if (playPosition < replay.SteerValues.Count)
             {
                 carController.steerInput = replay.SteerValues[playPosition];
                 carController.motorInput = replay.EngineValues[playPosition];

@@ -176,7 +176,7 @@ public class MenuCarSelect : MonoBehaviour {
 
         // The preview car is a full driving prefab, so physics and control parts are turned off to
         // keep it still in the menu.
-        foreach (AntiRollBar arb in visibleCarModel.GetComponents(typeof(AntiRollBar)))
+        foreach (CarAntiRoll arb in visibleCarModel.GetComponents(typeof(CarAntiRoll)))
         {
             arb.enabled = false;
         }

@@ -48,7 +48,7 @@ public class MenuTrackSelect : MonoBehaviour {
         float scrollPositionChange = 1f / (float)itemPanel.transform.childCount / 10f;
 
         // Runs in FixedUpdate, so scroll speed follows the fixed timestep and not the frame rate.
-        if (RightArrow.gameObject.activeSelf && RightArrow.GetComponent<AdvancedButton>().PointerDown) {
+        if (RightArrow.gameObject.activeSelf && RightArrow.GetComponent<InputButton>().Pressed) {
             if (contentPanel.horizontalNormalizedPosition < 1) {
                 contentPanel.horizontalNormalizedPosition += scrollPositionChange;
             } else {
@@ -56,7 +56,7 @@ public class MenuTrackSelect : MonoBehaviour {
             }
         }
 
-        if (LeftArrow.gameObject.activeSelf && LeftArrow.GetComponent<AdvancedButton>().PointerDown) {
+        if (LeftArrow.gameObject.activeSelf && LeftArrow.GetComponent<InputButton>().Pressed) {
             if (contentPanel.horizontalNormalizedPosition > 0) {
                 contentPanel.horizontalNormalizedPosition -= scrollPositionChange;
             } else {

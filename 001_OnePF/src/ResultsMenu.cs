@@ -166,7 +166,11 @@ public class ResultsMenu : MonoBehaviour {
             // Local ranks are assigned from list order, starting at 1.
             resultsList[i].Ranking = i + 1;
             resultListItem.SetResultInfo(resultsList[i]);
-            resultListItem.DisableReplay();
+            if (resultsList[i].ReplayPath != null) {
+                resultListItem.SetReplay(resultsList[i].ReplayPath);
+            } else {
+                resultListItem.DisableReplay();
+            }
 
             if (i == transform.parent.parent.GetComponent<ResultsMenuManager>().OfflineHighlightId) {
                 resultListItem.Highlight(HighlightTextColor1, HighlightTextColor2);

@@ -61,10 +61,8 @@ public class ShopItem : MonoBehaviour {
 			shopManager = GameObject.Find ("Canvas").GetComponent<ShopManager> ();
 		}
 		
-		// This reads quantity using the Id held before the new item is assigned, so it reflects
-		// the previous or inspector Id.
-		Quantity = CarItemsXmlFunctions.GetOwnedItemQty (Id);
 		Id = modItem.Id;
+		Quantity = CarItemsXmlFunctions.GetOwnedItemQty (Id);
 		Price = modItem.Price;
 		DescriptionText.text = modItem.Description.ToUpper();
 		NameText.text = modItem.Name.ToUpper();

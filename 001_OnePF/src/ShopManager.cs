@@ -146,7 +146,7 @@ public class ShopManager : MonoBehaviour
 
 		float scrollAmount = (1f/ itemPanel.transform.childCount) / 5f;
 
-		if(RightArrow.gameObject.activeSelf && RightArrow.GetComponent<AdvancedButton>().PointerDown)
+		if(RightArrow.gameObject.activeSelf && RightArrow.GetComponent<InputButton>().Pressed)
 		{
 			if(scrollRect.horizontalNormalizedPosition < 1f)
 			{
@@ -157,7 +157,7 @@ public class ShopManager : MonoBehaviour
 				scrollRect.horizontalNormalizedPosition = 1f;
 			}
 		}
-		if(LeftArrow.gameObject.activeSelf && LeftArrow.GetComponent<AdvancedButton>().PointerDown)
+		if(LeftArrow.gameObject.activeSelf && LeftArrow.GetComponent<InputButton>().Pressed)
 		{
 			if(scrollRect.horizontalNormalizedPosition > 0f)
 			{

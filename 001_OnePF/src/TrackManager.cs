@@ -161,7 +161,7 @@ public class TrackManager : MonoBehaviour
         else
         {
             Debug.Log("Lap completed in " + Utils.getFormattedTimeFromMs(CurrentLapElapsedTime) + ". Previous lap " +
-                      Utils.getFormattedTime(LastLapTime));
+                      Utils.getFormattedTimeFromMs(LastLapTime));
         }
 
         // Must follow the log above, which compares against the previous value of LastLapTime.

@@ -435,7 +435,7 @@ public class UserInterface : MonoBehaviour {
 
         // Arrow keys need no on-screen control, so the help text stays empty and gets hidden
         // below.
-        if(cm == GameSettings.ControlMethods.ArrowKeys) {
+        if(cm == GameSettings.ControlMethods.KeyboardOrGamepad) {
         } else if (cm == GameSettings.ControlMethods.ScreenHalvesSteering) {
             GameObject go;
             if (useScreenSizeControls) {

@@ -81,7 +81,7 @@ public static class Utils {
     /// <summary>
     /// Failures are logged, not thrown. With deleteOld true the file always starts empty.
     /// </summary>
-    public static void saveXML(string path, XDocument xmlDoc, bool deleteOld) {
+    public static void saveXML(string path, XDocument xmlDoc, bool deleteOld = false) {
         try {
             FileStream fileData = null;
             
