@@ -106,7 +106,7 @@ static class Prefabs
             return;
         }
         GameObject done = Ui("CompletedPanel", m, false), invalid = Ui("InvalidPanel", m, false);
-        Label(invalid, "Text", "LAP NOT VALID: CHECKPOINTS MISSED");
+        Label(invalid, "TextInvalidLap", "LAP NOT VALID: CHECKPOINTS MISSED");
         GameObject send = Ui("SendResultPanel", done);
         InputField name = Ui("InputName", send).AddComponent<InputField>();
         Wire(rm, "ViewTrackButton", Btn(m, "ButtonViewTrack", "VIEW TRACK"), "CompletedPanel", done, "InvalidCompletPanel", invalid,

@@ -13,8 +13,9 @@ using UnityEngine.UI;
 static class Program
 {
     const int Settle = 10; // frames run after each input command, so deferred loads and new objects' Start happen
+    const int SleepMs = 5; // real time per frame (a quarter of game time), so replies of the online leaderboard can arrive
     const string Help = "commands: load SCENE | click NAME[#N] | press NAME | release NAME | tap X Y | type NAME TEXT | slider NAME VALUE |\n" +
-        "  toggle NAME on|off | key KEY [down|up] | hold KEY | release KEY | axis NAME VALUE | tilt X Y Z | frames N | seconds S |\n" +
+        "  toggle NAME on|off | key KEY [down|up] | hold KEY | release KEY | axis NAME VALUE | tilt X Y Z | frames N | seconds S | fps N |\n" +
         "  enter TRIGGER | wheels road|offroad|air | slip FORWARD SIDEWAYS | speed MPS | show | quit";
 
     static string wheelMode = "air";
@@ -36,14 +37,15 @@ static class Program
         string line;
         while ((line = Console.ReadLine()) != null)
         {
-            line = line.Trim();
+            int comment = line.IndexOf(" #");
+            line = (comment >= 0 ? line.Substring(0, comment) : line).Trim();
             if (line.Length == 0 || line.StartsWith("#")) continue;
             if (Console.IsInputRedirected) Console.WriteLine("> " + line);
             string[] w = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (w[0] == "quit") break;
             string result;
             try { result = Run(w); }
-            catch (Exception e) { result = "error: " + (e.InnerException ?? e).Message; }
+            catch (Exception e) { result = "error: " + (e.InnerException ?? e).GetType().Name + ": " + (e.InnerException ?? e).Message; }
             Console.WriteLine(result);
             if (EngineHost.QuitRequested) { Console.WriteLine("the game quit (Application.Quit)"); break; }
         }
@@ -54,7 +56,10 @@ static class Program
         string a = w.Length > 1 ? w[1] : "", b = w.Length > 2 ? w[2] : "";
         switch (w[0])
         {
-            case "load": EngineHost.LoadLevel(a); return Settled("loaded " + Application.loadedLevelName);
+            case "load":
+                if (!Scenes.Has(a)) return "no scene " + a + " (" + string.Join(" ", Scenes.Menus.Concat(TrackInfoFunctions.AllTracks.Select(t => t.TrackId))) + ")";
+                EngineHost.LoadLevel(a);
+                return Settled("loaded " + a);
             case "click": return Click(a);
             case "press": return Pointer(a, true);
             case "release": return Find(a, g => g.GetComponent<IPointerUpHandler>() != null, out _) != null ? Pointer(a, false) : Key(a, false);
@@ -69,13 +74,17 @@ static class Program
                 string[] xyz = (a + " " + b).Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 Input.SetAcceleration(new Vector3(F(xyz[0]), F(xyz[1]), F(xyz[2])));
                 return Settled("acceleration " + Input.acceleration);
+            case "fps": EngineHost.FrameTime = 1f / F(a); return "frame time " + EngineHost.FrameTime.ToString("0.000") + " s (a device running at " + a + " fps)";
             case "frames": Frames(int.Parse(a)); return "ran " + a + " frames, time " + Time.time.ToString("0.00") + " s";
             case "seconds":
                 int n = (int)Math.Ceiling(F(a) / EngineHost.FrameTime);
                 Frames(n);
                 return "ran " + n + " frames, time " + Time.time.ToString("0.00") + " s";
             case "enter": return Enter(a);
-            case "wheels": wheelMode = a; return Wheels();
+            case "wheels":
+                if (a != "road" && a != "offroad" && a != "air") return "wheels road|offroad|air";
+                wheelMode = a;
+                return Wheels();
             case "slip": forwardSlip = F(a); sidewaysSlip = F(b); return Wheels();
             case "speed": return Speed(F(a));
             case "show": return Show();
@@ -85,13 +94,29 @@ static class Program
 
     static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-    static void Frames(int n) { for (int i = 0; i < n; i++) EngineHost.Step(); }
+    static void Step()
+    {
+        GameObject car = Car();
+        if (car != null) Contact(car);
+        EngineHost.Step();
+        System.Threading.Thread.Sleep(SleepMs);
+    }
 
+    static void Frames(int n) { for (int i = 0; i < n; i++) Step(); }
+
+    // Runs the settle frames; on a level change also tells what the loading screen showed in its one frame.
     static string Settled(string done)
     {
-        string level = Application.loadedLevelName;
-        Frames(Settle);
-        return done + (Application.loadedLevelName != level ? ", now in " + Application.loadedLevelName : "");
+        for (int i = 0; i < Settle; i++)
+        {
+            string level = Application.loadedLevelName;
+            Text[] loading = UnityEngine.Object.FindObjectsOfType<LoadingScreen>().SelectMany(l => l.GetComponentsInChildren<Text>()).ToArray();
+            Step();
+            if (Application.loadedLevelName == level) continue;
+            done += ", now in " + Application.loadedLevelName;
+            if (loading.Length > 0) done += " (loading screen: " + string.Join(" / ", loading.Select(t => t.text)) + ")";
+        }
+        return done;
     }
 
     /// <summary>The active object called NAME (NAME#N: the N-th of that name) that has what the command needs, or why not.</summary>
@@ -100,11 +125,11 @@ static class Program
         string[] p = spec.Split('#');
         int index = p.Length > 1 ? int.Parse(p[1]) : 1;
         List<GameObject> named = EngineHost.SceneObjects.Where(g => g.name == p[0] && g).ToList();
-        List<GameObject> usable = named.Where(g => g.activeInHierarchy && has(g)).ToList();
-        why = named.Count == 0 ? "no object named " + p[0]
-            : usable.Count == 0 ? p[0] + (named.Any(g => g.activeInHierarchy) ? " does not take this command" : " is not active")
-            : usable.Count < index ? "only " + usable.Count + " active " + p[0] : null;
-        return why == null ? usable[index - 1] : null;
+        List<GameObject> active = named.Where(g => g.activeInHierarchy).ToList();
+        GameObject go = index >= 1 && index <= active.Count ? active[index - 1] : null;
+        why = named.Count == 0 ? "no object named " + p[0] : active.Count == 0 ? p[0] + " is not active"
+            : go == null ? "only " + active.Count + " active " + p[0] : !has(go) ? spec + " does not take this command" : null;
+        return why == null ? go : null;
     }
 
     static bool Usable(Selectable s, out string why)
@@ -125,8 +150,9 @@ static class Program
         }
         if (go.GetComponent<IPointerDownHandler>() != null)
         {
-            Pointer(spec, true);
-            Pointer(spec, false);
+            PointerEvent(go, true);
+            Step();
+            PointerEvent(go, false);
         }
         return Settled("clicked " + spec);
     }
@@ -135,11 +161,16 @@ static class Program
     {
         GameObject go = Find(spec, g => g.GetComponent<IPointerDownHandler>() != null, out string why);
         if (go == null) return why;
+        PointerEvent(go, down);
+        return Settled((down ? "pressed " : "released ") + spec);
+    }
+
+    static void PointerEvent(GameObject go, bool down)
+    {
         PointerEventData e = new PointerEventData(null);
         foreach (Component c in go.GetComponents<Component>())
             if (down && c is IPointerDownHandler h) h.OnPointerDown(e);
             else if (!down && c is IPointerUpHandler u) u.OnPointerUp(e);
-        return Settled((down ? "pressed " : "released ") + spec);
     }
 
     // An IMGUI click at GUI coordinates (top-left origin), also a mouse press and release there for scripts reading Input.
@@ -148,7 +179,7 @@ static class Program
         Input.SetMousePosition(new Vector3(x, EngineHost.ScreenHeight - y, 0));
         Input.SetMouseButton(0, true);
         EngineHost.Click(x, y);
-        EngineHost.Step();
+        Step();
         Input.SetMouseButton(0, false);
         return Settled("tapped " + x + "," + y);
     }
@@ -216,12 +247,14 @@ static class Program
         return Settled("car entered " + spec);
     }
 
-    // The wheels' ground contact: the Road collider, the terrain's, or none.
+    // The wheels' ground contact: the Road collider, the terrain's, or none. Set again before every frame (also for a new car).
     static string Wheels()
     {
-        GameObject car = Car();
-        if (car == null) return "no car here (not in a track)";
-        if (wheelMode != "road" && wheelMode != "offroad" && wheelMode != "air") return "wheels road|offroad|air";
+        return Car() == null ? "no car here (not in a track)" : Settled("wheels " + wheelMode + ", slip " + forwardSlip + " " + sidewaysSlip);
+    }
+
+    static void Contact(GameObject car)
+    {
         GameObject ground = GameObject.Find(wheelMode == "road" ? "Road" : "Terrain");
         foreach (WheelCollider wc in car.GetComponentsInChildren<WheelCollider>(true))
         {
@@ -236,7 +269,6 @@ static class Program
             };
             wc.SetGroundHit(wheelMode != "air", hit);
         }
-        return Settled("wheels " + wheelMode + ", slip " + forwardSlip + " " + sidewaysSlip);
     }
 
     // The car's forward velocity, with its wheels turning to match.
@@ -261,9 +293,16 @@ static class Program
         };
         foreach (GameObject g in active)
         {
-            foreach (Text t in g.GetComponents<Text>())
-                if (t.enabled && (g.transform.parent == null || g.transform.parent.GetComponent<Button>() == null))
-                    o.Add("  text " + id(g) + ": " + t.text.Replace("\n", " | "));
+            // A list item (a prefab instance under a list) shows its texts on one line; a button's label shows with the button.
+            Transform parent = g.transform.parent;
+            List<string> item = g.transform.Cast<Transform>().Where(c => c.gameObject.activeSelf).Prepend(g.transform)
+                .SelectMany(c => c.GetComponents<Text>()).Select(t => t.text).ToList();
+            bool isItem = g.name.EndsWith("(Clone)") && parent != null && item.Count > 0;
+            bool inItem = parent != null && parent.name.EndsWith("(Clone)") && parent.parent != null;
+            if (isItem) o.Add("  item " + id(g) + ": " + string.Join(" | ", item));
+            else if (!inItem && (parent == null || parent.GetComponent<Button>() == null))
+                foreach (Text t in g.GetComponents<Text>())
+                    if (t.enabled) o.Add("  text " + id(g) + ": " + t.text.Replace("\n", " | "));
             foreach (TextMesh t in g.GetComponents<TextMesh>()) o.Add("  textmesh " + id(g) + ": " + t.text);
             Button b = g.GetComponent<Button>();
             if (b != null)
@@ -278,21 +317,27 @@ static class Program
             InputField f = g.GetComponent<InputField>();
             if (f != null) o.Add("  input " + id(g) + " \"" + f.text + "\"");
             if (b == null && s == null && g.GetComponent<IPointerDownHandler>() != null) o.Add("  pointer " + id(g) + " (press/release)");
-            if (g.GetComponent<ScrollRect>() != null) o.Add("  scroll " + id(g) + " at " + g.GetComponent<ScrollRect>().verticalNormalizedPosition);
+            if (g.GetComponent<ScrollRect>() != null) o.Add("  scroll " + id(g) + " at x " + g.GetComponent<ScrollRect>().horizontalNormalizedPosition + " y " + g.GetComponent<ScrollRect>().verticalNormalizedPosition);
         }
         for (int i = 0; i < EngineHost.LastGuiButtons.Count; i++)
         {
             Rect r = EngineHost.LastGuiButtons[i].ScreenRect;
             o.Add("  gui button " + i + " \"" + EngineHost.LastGuiButtons[i].Text + "\" at x " + r.x + " y " + r.y + " w " + r.width + " h " + r.height);
         }
+        Terrain terrain = UnityEngine.Object.FindObjectOfType<Terrain>();
+        if (terrain != null) o.Add("  terrain foliage distance " + terrain.detailObjectDistance);
         GameObject car = Car();
+        Camera topDown = car == null ? null : GameObject.Find("GeneralScriptsObject").GetComponent<CameraManager>().trackCamera;
+        if (topDown != null && topDown.enabled)
+            o.Add("  track view: screen centre over x " + topDown.transform.position.x.ToString("0") + " z " + topDown.transform.position.z.ToString("0") +
+                ", 1 px = " + (2f * topDown.orthographicSize / EngineHost.ScreenHeight).ToString("0.00") + " m, screen up = +z");
         if (car != null)
         {
             CarController cc = car.GetComponent<CarController>();
             o.Add("  car " + car.name + " speed " + cc.getCarSpeed().ToString("0.0") + " m/s, steerInput " + cc.steerInput + ", motorInput " + cc.motorInput +
                 ", brakeInput " + cc.brakeInput + ", off track " + cc.OutOfTrackTimer.ToString("0.0") + " s, wheels " + wheelMode);
-            foreach (WheelCollider wc in car.GetComponentsInChildren<WheelCollider>(true))
-                o.Add("    " + wc.name + " steer " + wc.steerAngle.ToString("0.0") + " motor " + wc.motorTorque.ToString("0") + " brake " + wc.brakeTorque.ToString("0"));
+            o.Add("  wheels (steer/motor/brake): " + string.Join(", ", car.GetComponentsInChildren<WheelCollider>(true).Select(wc =>
+                wc.name + " " + (wc.steerAngle + 0f).ToString("0.0") + "/" + (wc.motorTorque + 0f).ToString("0") + "/" + (wc.brakeTorque + 0f).ToString("0"))));
         }
         return string.Join("\n", o);
     }

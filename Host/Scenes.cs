@@ -6,6 +6,14 @@ using static Make;
 
 static class Scenes
 {
+    public static readonly string[] Menus = { "MenuMain", "MenuSettings", "MenuGameInfo", "MenuCarSelect", "MenuTrackSelect",
+        "MenuTrackResults", "MenuItemShop", "MenuCarWorkshop" };
+
+    public static bool Has(string level)
+    {
+        return Array.IndexOf(Menus, level) >= 0 || TrackInfoFunctions.AllTracks.Exists(t => t.TrackId == level);
+    }
+
     public static void Build(string level)
     {
         switch (level)
@@ -19,8 +27,7 @@ static class Scenes
             case "MenuItemShop": Shop(false); break;
             case "MenuCarWorkshop": Shop(true); break;
             default:
-                if (TrackInfoFunctions.AllTracks.Exists(t => t.TrackId == level)) Track();
-                else Debug.LogError("Host has no scene " + level);
+                if (Has(level)) Track();
                 break;
         }
     }
@@ -83,15 +90,15 @@ static class Scenes
         Label(ok, "MessageText");
         Btn(ok, "ButtonOk", "OK");
         GameObject purchasing = Ui("PurchasingDialog", c, false);
-        Label(purchasing, "Text", "PURCHASING...");
+        Label(purchasing, "TextPurchasing", "PURCHASING...");
         GameObject restore = Ui("SuggestRestoreDialog", c, false);
-        Label(restore, "Text", "YOU ALREADY OWN THIS ITEM. RESTORE PURCHASES?");
+        Label(restore, "TextSuggestRestore", "YOU ALREADY OWN THIS ITEM. RESTORE PURCHASES?");
         GameObject conflict = Ui("ConflictDialog", c, false);
-        Label(conflict, "Text", "THIS PART CONFLICTS WITH:");
+        Label(conflict, "TextConflict", "THIS PART CONFLICTS WITH:");
         GameObject waiting = Ui("WaitingPanel", c, false);
-        Label(waiting, "Text", "CONNECTING TO STORE...");
+        Label(waiting, "TextWaiting", "CONNECTING TO STORE...");
         GameObject noItems = Ui("NoItemsPanel", c, false);
-        Label(noItems, "Text", "NO OWNED PARTS IN THIS CATEGORY");
+        Label(noItems, "TextNoItems", "NO OWNED PARTS IN THIS CATEGORY");
         Wire(c.AddComponent<ShopManager>(), "WorkshopMode", workshop, "itemPrefab", Prefabs.ShopItem, "categoryPrefab", Prefabs.ShopCategory,
             "itemPanel", List(c, "ItemScrollView", "ItemPanel").transform, "BackButton", Btn(c, "ButtonBack", "BACK"),
             "RestorePurchasesButton", workshop ? null : Btn(c, "ButtonRestorePurchases", "RESTORE PURCHASES"),
@@ -150,7 +157,8 @@ static class Scenes
         carCam.AddComponent<OrbitCamera>();
         GameObject trackCam = Obj("TrackCamera", null, 0, 150f, 0);
         trackCam.transform.rotation = Quaternion.Euler(90f, 0, 0);
-        trackCam.AddComponent<Camera>().fieldOfView = 60f;
+        Camera top = trackCam.AddComponent<Camera>();
+        top.orthographicSize = 120f; // 1 screen pixel = 1/3 m at 720 px height: the whole ring fits
         trackCam.AddComponent<Rigidbody>();
         Wire(trackCam.AddComponent<ControllableTopDown>(), "cameraPositionLimiter", new ControllableTopDown.CameraPositionLimiter { Limit = true, MinX = -150f, MaxX = 150f, MinZ = -150f, MaxZ = 150f });
 

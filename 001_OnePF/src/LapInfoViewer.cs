@@ -124,7 +124,7 @@ public class LapInfoViewer : MonoBehaviour
             return;
         if (Input.GetMouseButtonDown(0))
             tapStart = Input.mousePosition;
-        if (Input.GetMouseButtonUp(0) && Vector3.Distance(Input.mousePosition, tapStart) < Utils.TapMoveThreshold)
+        if (Input.GetMouseButtonUp(0) && !GetComponent<UserInterface>().touchingUIControl() && Vector3.Distance(Input.mousePosition, tapStart) < Utils.TapMoveThreshold)
             tapOnTrack(Input.mousePosition);
     }
 

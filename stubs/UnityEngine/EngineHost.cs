@@ -77,6 +77,8 @@ namespace UnityEngine
                 Scene.Call(b, "OnGUI");
             }
             GUI.click = null;
+            // A button keeps the hot control from the click until the mouse button is released, as in Unity.
+            if (!Input.GetMouseButton(0)) GUIUtility.hotControl = 0;
 
             foreach (var d in Scene.pendingDestroys.ToList())
                 if (d.Value <= Time.time + Scene.TimeEpsilon) { Scene.pendingDestroys.Remove(d.Key); Scene.DestroyNow(d.Key); }

@@ -107,7 +107,9 @@ namespace UnityEngine
             Vector3 a = matrix.MultiplyPoint3x4(new Vector3(r.x + o.x, r.y + o.y, 0f));
             Vector3 b = matrix.MultiplyPoint3x4(new Vector3(r.xMax + o.x, r.yMax + o.y, 0f));
             EngineHost.LastGuiButtons.Add(new EngineHost.GuiButton { Text = text, ScreenRect = new Rect(a.x, a.y, b.x - a.x, b.y - a.y) });
-            return ClickIn(r) != null;
+            if (ClickIn(r) == null) return false;
+            GUIUtility.hotControl = 1;
+            return true;
         }
 
         public static void Label(Rect position, string text)
