@@ -1,0 +1,2 @@
+// Lets the tests use the host's scene and prefab builders.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
