@@ -29,6 +29,8 @@ namespace UnityEngine
         public bool isTrigger;
     }
     public partial class BoxCollider : Collider { }
+    public partial class MeshCollider : Collider { }
+    public partial class TerrainCollider : Collider { }
 
     public partial struct WheelFrictionCurve
     {
