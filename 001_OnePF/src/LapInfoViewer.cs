@@ -133,20 +133,10 @@ public class LapInfoViewer : MonoBehaviour
         // The tapped point on the ground seen by the top-down camera, and the road vertex nearest to it
         Camera cam = trackManager.CamManager.trackCamera;
         screenPoint.z = cam.transform.position.y - roadMesh.transform.position.y;
-        Vector3 tapped = cam.ScreenToWorldPoint(screenPoint);
-        Vector3[] vertices = roadMesh.GetComponent<MeshFilter>().mesh.vertices;
-        int nearest = -1;
-        float nearestDistance = TapRoadDistance;
-        for (int i = 0; i < vertices.Length; i++)
-        {
-            Vector3 vertex = roadMesh.transform.TransformPoint(vertices[i]);
-            float distance = Vector2.Distance(new Vector2(vertex.x, vertex.z), new Vector2(tapped.x, tapped.z));
-            if (distance < nearestDistance)
-            {
-                nearest = i;
-                nearestDistance = distance;
-            }
-        }
+        Vector3 tapped = roadMesh.transform.InverseTransformPoint(cam.ScreenToWorldPoint(screenPoint));
+        int nearest = Utils.FindNearestVertexIndex(roadMesh, tapped);
+        if (Vector3.Distance(Utils.GetVertexPositionByIndex(roadMesh, nearest), tapped) >= TapRoadDistance)
+            nearest = -1;
 
         TrackSector sector = GetSectors().Find(s => s.GetSectorStartAndEndVetrexIndices()[0] <= nearest && nearest <= s.GetSectorStartAndEndVetrexIndices()[1]);
         destroySectorTimes();
