@@ -108,6 +108,23 @@ public static class GameTest
 
     public static CarController ActiveCar => General.GetComponent<CarSelector>().getActiveCarScript();
 
+    /// <summary>Escape held for one frame (pause menu, back).</summary>
+    public static void TapEscape()
+    {
+        Input.SetKey(KeyCode.Escape, true);
+        Run(1);
+        Input.SetKey(KeyCode.Escape, false);
+        Run(10);
+    }
+
+    /// <summary>A tap on the n-th IMGUI button drawn last frame (the menu bar: menu, reset race, view track).</summary>
+    public static void TapGuiButton(int n)
+    {
+        Rect r = EngineHost.LastGuiButtons[n].ScreenRect;
+        EngineHost.Click(r.x + r.width / 2, r.y + r.height / 2);
+        Run(1);
+    }
+
     /// <summary>The car drives into a named trigger (start line, checkpoint).</summary>
     public static void Enter(string trigger)
     {

@@ -82,6 +82,13 @@ public class MenuJobTests
         Find("Steer").GetComponent<Slider>().value = -1f;
         Run(2);
         Assert.Equal(-1f, ActiveCar.steerInput);
+
+        TapGuiButton(2); // track view: no controls
+        TapEscape();
+        TapEscape();
+        Assert.Null(Find("TouchGasSliderSteer"));
+        TapGuiButton(2); // back to the car view
+        Assert.Single(EngineHost.SceneObjects, g => g && g.name == "TouchGasSliderSteer");
     }
 
     [Fact]
@@ -125,7 +132,10 @@ public class MenuJobTests
         Assert.Equal(1, CarItemsXmlFunctions.GetOwnedItemQty("4"));
         Assert.Equal("ALREADY BOUGHT", BuyButton("4").GetComponentInChildren<Text>().text);
 
-        Click("ButtonBack");
+        EngineHost.FrameTime = 0.05f; // 20 fps: several fixed steps a frame
+        TapEscape(); // back once: to the categories
+        EngineHost.FrameTime = 0.02f;
+        Assert.Equal("MenuItemShop", Level);
         Click("ButtonOpenCategory", 2); // brakes: the ABS module has a SKU
         Click(BuyButton("3"));
         Assert.Equal(0, CarItemsXmlFunctions.GetOwnedItemQty("3"));
@@ -141,6 +151,15 @@ public class MenuJobTests
         Assert.Equal(0, CarItemsXmlFunctions.GetOwnedItemQty("3"));
         Click("ButtonRestorePurchases");
         Assert.Equal(-1, CarItemsXmlFunctions.GetOwnedItemQty("3"));
+        Assert.Equal("RESTORED 1 ITEM", Text("MessageText"));
+
+        NewData(); // buying the item the store has suggests restoring, once per restore however often suggested
+        Load("MenuItemShop");
+        Click("ButtonOpenCategory", 2);
+        Click(BuyButton("3"));
+        Click("ButtonCancelRestore");
+        Click(BuyButton("3"));
+        Click("ButtonRestore");
         Assert.Equal("RESTORED 1 ITEM", Text("MessageText"));
     }
 
@@ -190,6 +209,11 @@ public class MenuJobTests
         Click("ButtonSelectTrack", 2);
         Assert.Equal("MenuTrackResults", Level);
         Assert.Same(TrackInfoFunctions.AllTracks[1], TrackInfoFunctions.ActiveTrack);
+
+        Load("MenuTrackSelect");
+        EngineHost.FrameTime = 0.01f; // 100 fps: a fixed step every other frame
+        TapEscape();
+        Assert.Equal("MenuCarSelect", Level);
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -69,28 +70,23 @@ public class RaceJobTests
         Run(1);
         Assert.Equal(Find("CarStartPosition").transform.position, car.transform.position);
 
-        Pause();
+        TapEscape();
         Assert.NotNull(Find("PauseMenuObject"));
         Assert.Equal(0f, Time.timeScale);
         Click("ButtonClose");
         Assert.Null(Find("PauseMenuObject"));
         Assert.Equal(1f, Time.timeScale);
+        TapEscape();
+        TapEscape(); // Escape closes it too
+        Assert.NotNull(Find("CarDashboard"));
 
-        Pause();
+        TapEscape();
         Click("ButtonSettings");
         Click("ButtonOk"); // the in-race settings close themselves
         Assert.Null(Find("SettingsMenuObject"));
         Click("ButtonTrackSelect");
         Assert.Equal("MenuTrackSelect", Level);
         Assert.Equal(1f, Time.timeScale);
-    }
-
-    static void Pause()
-    {
-        Input.SetKey(KeyCode.Escape, true);
-        Run(1);
-        Input.SetKey(KeyCode.Escape, false);
-        Run(10);
     }
 
     [Fact]
@@ -143,6 +139,12 @@ public class RaceJobTests
         Transform panel = Find("SectorInfoPanel").transform;
         Assert.Equal("SECTOR 1 INFO", panel.FindChild("TextTitle").GetComponent<Text>().text);
         Assert.Equal("00:00.12", panel.FindChild("TextSectorGlobalValue").GetComponent<Text>().text);
+        Assert.Equal(0, new TrackSector { StartIsTrackStartLine = true, SectorEndCheckpoint = Find("Checkpoint1") }.GetSectorStartAndEndVetrexIndices()[0]);
+
+        float x = top.transform.position.x;
+        Input.SetAxis("Horizontal", 1f); // keys pan the view
+        Run(2);
+        Assert.Equal(x + 3f, top.transform.position.x, 3);
     }
 
     [Fact]
@@ -191,6 +193,8 @@ public class RaceJobTests
     public void Job17_CsvWriterWritesEachValueWithItsTimeWhenDestroyed()
     {
         string data = Fresh();
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a decimal comma
         GameObject logger = new GameObject("Logger");
         CSVWriter writer = logger.AddComponent<CSVWriter>();
         Run(1);
@@ -201,8 +205,9 @@ public class RaceJobTests
         float t2 = Time.time;
         Object.Destroy(logger);
         Run(1);
+        CultureInfo.CurrentCulture = culture;
         string file = Directory.GetFiles(Path.Combine(data, "CSVWriter"), "speed_*.csv").Single();
-        Assert.Equal(new[] { "time,value", t1 + ",12.5", t2 + ",13" }, File.ReadAllLines(file));
+        Assert.Equal(new[] { "time,value", t1.ToString(CultureInfo.InvariantCulture) + ",12.5", t2.ToString(CultureInfo.InvariantCulture) + ",13" }, File.ReadAllLines(file));
     }
 
     [Fact]
@@ -225,7 +230,8 @@ public class RaceJobTests
         Assert.Equal(3, Utils.DeserializeFromXML<List<OwnedItem>>("/StoredData/L.xml").Single().Quantity);
         Assert.Null(Utils.DeserializeFromXML<List<OwnedItem>>("/StoredData/None.xml"));
 
-        Utils.saveXML("/StoredData/X/x.xml", new System.Xml.Linq.XDocument(new System.Xml.Linq.XElement("a", "1")));
+        Utils.saveXML("/StoredData/X/x.xml", new System.Xml.Linq.XDocument(new System.Xml.Linq.XElement("a", "12345")));
+        Utils.saveXML("/StoredData/X/x.xml", new System.Xml.Linq.XDocument(new System.Xml.Linq.XElement("a", "1"))); // shorter
         Assert.Equal("1", Utils.loadXML("/StoredData/X/x.xml").Root.Value);
         Assert.Null(Utils.loadXML("/StoredData/None.xml").Root);
 

@@ -21,6 +21,10 @@ public class TrackRulesTests
         Assert.False(tracks[2].isUnlocked());
         Assert.Same(tracks[1], tracks[0].GetNextTrack());
         Assert.Null(tracks[tracks.Count - 1].GetNextTrack());
+
+        tracks[0].ResetResults();
+        Assert.Empty(tracks[0].GetTopResults());
+        Assert.False(tracks[1].isUnlocked());
     }
 
     [Fact]

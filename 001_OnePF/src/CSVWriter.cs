@@ -2,6 +2,7 @@ using UnityEngine;
 using System.IO;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Writes simple values with timestamps to a csv file on destroy or application quit.
@@ -87,9 +88,9 @@ public class CSVWriter : MonoBehaviour {
 
         public string ToString()
         {
-            // Uses the current culture's number format, so a decimal comma would clash with the
-            // column separator.
-            string s = this.time + "," + this.value;
+            // Numbers are written with a decimal point whatever the locale, so no decimal comma
+            // clashes with the column separator.
+            string s = this.time.ToString(CultureInfo.InvariantCulture) + "," + Convert.ToString(this.value, CultureInfo.InvariantCulture);
             return s;
         }
     }

@@ -15,8 +15,8 @@ public class CarAntiRoll : MonoBehaviour {
         wheels = gameObject.GetComponentsInChildren<Wheel>();
     }
 
-    // Update is called once per frame
-    void Update() {
+    // Forces are applied once per physics step
+    void FixedUpdate() {
         if(useAntiRoll) {
             // Travel defaults to 1.0, read as fully extended, for any wheel off the ground or
             // unassigned.

@@ -82,9 +82,7 @@ public class ControllableTopDown : MonoBehaviour {
         }
         #endregion
 
-        // Camera.current can be null outside rendering callbacks, so the joystick translation may
-        // be skipped on some ticks.
-        if(Camera.current != null) {
+        if(camera != null) {
             transform.Translate(new Vector3(joystickXAxisValue, joystickYAxisValue, joystickZAxisValue));
         }
 

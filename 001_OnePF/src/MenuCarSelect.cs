@@ -48,6 +48,7 @@ public class MenuCarSelect : MonoBehaviour {
     private Car currentlySelectedCar;
     private Transform visibleCarModel;
     private bool changingCar = false;
+    private IEnumerator modelRotation;
 
     // Use this for initialization
     void Start ()
@@ -154,7 +155,7 @@ public class MenuCarSelect : MonoBehaviour {
         if (visibleCarModel != null)
         {
             // Destroy the current object
-            StopCoroutine(rotateModel(visibleCarModel));
+            StopCoroutine(modelRotation);
             // The old model shrinks and destroys itself while the new one grows in.
             StartCoroutine(scaleDownModel(visibleCarModel));
         }
@@ -202,7 +203,8 @@ public class MenuCarSelect : MonoBehaviour {
         visibleCarModel.localScale = new Vector3(0.1f, 0.1f, 0.1f);
 
 
-        StartCoroutine(rotateModel(visibleCarModel));
+        modelRotation = rotateModel(visibleCarModel);
+        StartCoroutine(modelRotation);
         StartCoroutine(scaleUpModel(visibleCarModel, currentlySelectedCar.UIModelScale));
 
         // Get the attached modifiers for the car

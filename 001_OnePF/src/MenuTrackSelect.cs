@@ -27,6 +27,14 @@ public class MenuTrackSelect : MonoBehaviour {
         }
     }
 
+    // Key presses are read once per frame; a fixed step can miss a frame or see it twice.
+    private void Update()
+    {
+        if (Input.GetKeyDown("escape")) {
+            Application.LoadLevel(GameStateManager.CAR_SELECT_MENU);
+        }
+    }
+
     private void FixedUpdate()
     { 
         // itemPanel must be the content of a ScrollRect on its direct parent, or this returns null
@@ -62,10 +70,6 @@ public class MenuTrackSelect : MonoBehaviour {
             } else {
                 contentPanel.horizontalNormalizedPosition = 0;
             }
-        }
-
-        if (Input.GetKeyDown("escape")) {
-            Application.LoadLevel(GameStateManager.CAR_SELECT_MENU);
         }
     }
 }

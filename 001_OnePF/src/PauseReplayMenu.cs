@@ -66,6 +66,9 @@ public class PauseReplayMenu : MonoBehaviour
 
     void closeMenuClick()
     {
+        if (ui.DrivingUI) {
+            ui.ShowDrivingUI();
+        }
         this.transform.parent.gameObject.SetActive(false);
     }
 }

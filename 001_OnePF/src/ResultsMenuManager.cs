@@ -199,17 +199,16 @@ public class ResultsMenuManager : MonoBehaviour {
 				CompletedPanel.SetActive(true);
 				InvalidCompletPanel.SetActive(false);
 				CompletedTimeText.text = Utils.getFormattedTimeFromMs(tm.LastLapTime);
-				if (!Online) {
-					// Finds the lap by exact time match among the top results. If the lap did not
-					// make the table, FindIndex gives -1 and the label reads rank 0.
-					OfflineHighlightId = TrackInfoFunctions.ActiveTrack.GetTopResults(GameStateManager.Instance.SelectedCar.IdToUse).FindIndex(
-						obj => obj.ResultTime == tm.getLastLapTimeInMs()
-						);
-					
-					string ordinalSuffix = Utils.OrdinalSuffix(OfflineHighlightId + 1);
-					CompletedRankingText.text = "YOU RANKED " + ((OfflineHighlightId + 1)) + ordinalSuffix;
-					offlineRankingText = CompletedRankingText.text;
-				}
+				// Worked out whichever table is shown, so switching to the local one finds it.
+				// Finds the lap by exact time match among this car's results; a lap that is not
+				// there (FindIndex gives -1) gets no ranking.
+				OfflineHighlightId = TrackInfoFunctions.ActiveTrack.GetTopResults(GameStateManager.Instance.SelectedCar.IdToUse).FindIndex(
+					obj => obj.ResultTime == tm.getLastLapTimeInMs()
+					);
+				
+				string ordinalSuffix = Utils.OrdinalSuffix(OfflineHighlightId + 1);
+				CompletedRankingText.text = OfflineHighlightId < 0 ? string.Empty : "YOU RANKED " + ((OfflineHighlightId + 1)) + ordinalSuffix;
+				offlineRankingText = CompletedRankingText.text;
 			} else if (tm.RaceState == TrackManager.RaceStates.CompletedInvalidly) {
 				CompletedPanel.SetActive(false);
 				InvalidCompletPanel.SetActive(true);

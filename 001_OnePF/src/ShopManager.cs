@@ -110,6 +110,15 @@ public class ShopManager : MonoBehaviour
 		}
 	}
 
+	// Key presses are read once per frame; a fixed step can miss a frame or see it twice.
+	void Update ()
+	{
+		if(Input.GetKeyDown(KeyCode.Escape))
+		{
+			backButtonPressed();
+		}
+	}
+
 	void FixedUpdate () 
 	{
 		ScrollRect scrollRect = itemPanel.parent.GetComponent<ScrollRect>();
@@ -137,11 +146,6 @@ public class ShopManager : MonoBehaviour
 		{
 			RightArrow.gameObject.SetActive(false);
 			LeftArrow.gameObject.SetActive(false);
-		}
-
-		if(Input.GetKeyDown(KeyCode.Escape))
-		{
-			backButtonPressed();
 		}
 
 		float scrollAmount = (1f/ itemPanel.transform.childCount) / 5f;
@@ -436,6 +440,7 @@ public class ShopManager : MonoBehaviour
 			okDialog.SetActive(true);
 			Button okButton = okDialog.transform.FindChild("ButtonOk").GetComponent<Button>();
 
+			okButton.onClick.RemoveAllListeners();
 			okButton.onClick.AddListener(()=>
 			{
 				okDialog.SetActive(false);
@@ -452,6 +457,8 @@ public class ShopManager : MonoBehaviour
 		if(errorCode == 7)
 		{
 			suggestRestoringDialog.dialog.SetActive(true);
+			suggestRestoringDialog.cancelRestoringButton.onClick.RemoveAllListeners();
+			suggestRestoringDialog.doRestoringButton.onClick.RemoveAllListeners();
 			suggestRestoringDialog.cancelRestoringButton.onClick.AddListener(()=>
 			{
 				suggestRestoringDialog.dialog.SetActive(false);
@@ -500,6 +507,7 @@ public class ShopManager : MonoBehaviour
 		okDialog.SetActive(true);
 		Button okButton = okDialog.transform.FindChild("ButtonOk").GetComponent<Button>();
 		
+		okButton.onClick.RemoveAllListeners();
 		okButton.onClick.AddListener(()=>
 		                             {
 			okDialog.SetActive(false);

@@ -173,9 +173,8 @@ public class TrackInfo
 
         XElement resultElem = new XElement("result");
         XElement timeElem = new XElement("time");
-        // The time is written with float.ToString(), while getTrackResults reads it back with
-        // int.Parse. A whole number such as 83250 gives the same text both ways.
-        timeElem.Value = time.ToString();
+        // Written as whole milliseconds, the form getTrackResults reads back with int.Parse.
+        timeElem.Value = Mathf.RoundToInt(time).ToString();
         resultElem.Add(timeElem);
         XElement carIdElem = new XElement("car_id");
         carIdElem.Value = carId.ToString();
@@ -378,7 +377,7 @@ public class TrackInfo
 
     /// <summary>
     /// Deletes the sector file, the lap results file and a "&lt;TrackId&gt;_results.xml" file one
-    /// level up, each only if it exists.
+    /// level up, each only if it exists, and drops the cached results.
     /// </summary>
     public void ResetResults()
     {
@@ -398,6 +397,8 @@ public class TrackInfo
         {
             File.Delete(Application.persistentDataPath + "/StoredData/Results/" + TrackId + "_results.xml");
         }
+
+        trackOfflineResults = null;
     }
     /// <summary>
     /// The request is made for ActiveTrack and the selected car, not for this instance, but the

@@ -111,9 +111,8 @@ public class TrackSector {
     public int[] GetSectorStartAndEndVetrexIndices() {
         //The start indices
         if (startVertexIndex < 0) {
-            // Needs SectorStartCheckpoint set even when StartIsTrackStartLine is true, because
-            // this path never checks that flag.
-            startVertexIndex = Utils.FindNearestVertexIndex(roadMeshToUse, SectorStartCheckpoint.transform.position);
+            // A sector starting at the start line runs from the very first vertex of the road mesh.
+            startVertexIndex = StartIsTrackStartLine ? 0 : Utils.FindNearestVertexIndex(roadMeshToUse, SectorStartCheckpoint.transform.position);
             //The data saved to the line renderer, are the y-axis start index
             if (startVertexIndex % 2 != 0) {
                 // Rounding an odd index up to the next even one aligns it to the start of a vertex

@@ -202,12 +202,19 @@ public class UserInterface : MonoBehaviour {
     }
 
     public void MenuButtonPress() {
-        // Escape or the menu button toggles whichever pause menu is open. Closing the normal pause
-        // menu restores the touch controls that were destroyed when it opened.
+        // Escape or the menu button toggles whichever pause menu is open. Closing a pause menu in
+        // the car view shows the dashboard hidden when it opened, and the normal one also restores
+        // the touch controls that were destroyed then.
         if (pauseMenuObject != null && pauseMenuObject.activeSelf) {
-            InitOnScreenCarControls();
+            if (DrivingUI) {
+                InitOnScreenCarControls();
+                ShowDrivingUI();
+            }
             pauseMenuObject.SetActive(false);
         } else if (pauseReplayMenuObject != null && pauseReplayMenuObject.activeSelf) {
+            if (DrivingUI) {
+                ShowDrivingUI();
+            }
             pauseReplayMenuObject.SetActive(false);
         } else {
             // During replay playback the replay pause menu is shown instead, and touch controls

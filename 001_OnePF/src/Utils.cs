@@ -79,7 +79,8 @@ public static class Utils {
     }
 
     /// <summary>
-    /// Failures are logged, not thrown. With deleteOld true the file always starts empty.
+    /// Failures are logged, not thrown. The file always starts empty; with deleteOld true it is
+    /// deleted first.
     /// </summary>
     public static void saveXML(string path, XDocument xmlDoc, bool deleteOld = false) {
         try {
@@ -88,7 +89,7 @@ public static class Utils {
             Directory.CreateDirectory(Application.persistentDataPath + Path.GetDirectoryName(path));
             
             if (File.Exists(Application.persistentDataPath + path) && !deleteOld) {
-                fileData = File.Open(Application.persistentDataPath + path, FileMode.Open);
+                fileData = File.Open(Application.persistentDataPath + path, FileMode.Truncate);
             } else {
                 if (deleteOld) {
                     File.Delete(Application.persistentDataPath + path);

@@ -85,14 +85,11 @@ public class Wheel : MonoBehaviour
             if (hit.collider.gameObject == roadMesh)
             {
                 wheelOffRoad = false;
-                // Friction is rewritten only when both stiffnesses differ from the target, so a
-                // wheel whose one stiffness already matches keeps its current curves.
-                if (wheelCollider.sidewaysFriction.stiffness != trackManager.OnTarmacSidewayFriction)
+                // Friction is rewritten when either stiffness differs from the target.
+                if (wheelCollider.sidewaysFriction.stiffness != trackManager.OnTarmacSidewayFriction ||
+                    wheelCollider.forwardFriction.stiffness != trackManager.OnTarmacForwardFriction)
                 {
-                    if (wheelCollider.forwardFriction.stiffness != trackManager.OnTarmacForwardFriction)
-                    {
-                        updateFriction(trackManager.OnTarmacSidewayFriction, trackManager.OnTarmacForwardFriction);
-                    }
+                    updateFriction(trackManager.OnTarmacSidewayFriction, trackManager.OnTarmacForwardFriction);
                 }
             }
             else 
@@ -103,12 +100,10 @@ public class Wheel : MonoBehaviour
                 //Check if we are in debug mode to ignore friction off road
                 if (!carController.debugFullTractionOutsideTrack)
                 {
-                    if (wheelCollider.sidewaysFriction.stiffness != trackManager.OnGravelSidewayFriction)
+                    if (wheelCollider.sidewaysFriction.stiffness != trackManager.OnGravelSidewayFriction ||
+                        wheelCollider.forwardFriction.stiffness != trackManager.OnGravelForwardFriction)
                     {
-                        if (wheelCollider.forwardFriction.stiffness != trackManager.OnGravelForwardFriction)
-                        {
-                            updateFriction(trackManager.OnGravelSidewayFriction, trackManager.OnGravelForwardFriction);
-                        }
+                        updateFriction(trackManager.OnGravelSidewayFriction, trackManager.OnGravelForwardFriction);
                     }
                 }
             }

@@ -109,8 +109,8 @@ public class WheelEffects : MonoBehaviour
             }
             else
             {
-                // Below 30 rpm the wheel is too slow to throw dust even off road.
-                if (wheel.rpm < 30f)
+                // Below 30 rpm either way the wheel is too slow to throw dust even off road.
+                if (Mathf.Abs(wheel.rpm) < 30f)
                 {
                     playDustEffect(wheel, false);
                 }

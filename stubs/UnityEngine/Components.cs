@@ -149,8 +149,8 @@ namespace UnityEngine
 
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main { get { return Array.Find(FindObjectsOfType<Camera>(), c => c.enabled && c.CompareTag("MainCamera")); } }
-        /// <summary>The camera that rendered last; with no renderer, the first enabled one.</summary>
-        public static Camera current { get { return Array.Find(FindObjectsOfType<Camera>(), c => c.enabled); } }
+        /// <summary>The camera rendering now: set only inside rendering callbacks, and nothing renders here.</summary>
+        public static Camera current { get { return null; } }
 
         /// <summary>Orthographic mapping; a perspective camera is treated the same (screen centre on the camera axis).</summary>
         public Vector3 ScreenToWorldPoint(Vector3 p)

@@ -49,15 +49,20 @@ namespace UnityEngine
             Time.frameCount++;
             Time.unscaledSum += FrameTime;
             Time.deltaTime = FrameTime * Time.timeScale;
-            Time.fixedDeltaTime = Time.deltaTime;
             Time.timeSum += Time.deltaTime;
 
             Scene.RunStarts();
-            if (Time.deltaTime > 0f)
+            // As in Unity: as many fixed steps as fit into the game time gone by (none while paused), each with
+            // deltaTime = fixedDeltaTime.
+            float frameDelta = Time.deltaTime;
+            while (Time.fixedTimeSum + Time.fixedDeltaTime <= Time.timeSum + Scene.TimeEpsilon)
             {
+                Time.fixedTimeSum += Time.fixedDeltaTime;
+                Time.deltaTime = Time.fixedDeltaTime;
                 Scene.CallAll("FixedUpdate");
                 Scene.RunStarts();
             }
+            Time.deltaTime = frameDelta;
             Scene.CallAll("Update");
             foreach (Coroutine c in Scene.Behaviours().SelectMany(b => b.coroutines).ToList())
                 if (!c.done && c.lastFrame != Time.frameCount && c.owner.coroutines.Contains(c) && c.Ready) c.Advance();
@@ -103,7 +108,7 @@ namespace UnityEngine
             Scene.pendingLevel = null;
             Scene.pendingWake.Clear();
             Input.Reset();
-            Time.timeSum = Time.unscaledSum = 0.0;
+            Time.timeSum = Time.unscaledSum = Time.fixedTimeSum = 0.0;
             Time.deltaTime = 0f;
             Time.fixedDeltaTime = 0.02f;
             Application.loadedLevelName = "";

@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public static partial class Time
     {
-        internal static double timeSum, unscaledSum;
+        internal static double timeSum, unscaledSum, fixedTimeSum;
         public static float time { get { return (float)timeSum; } }
         public static float deltaTime { get; internal set; }
         public static float smoothDeltaTime { get { return deltaTime; } }
