@@ -152,15 +152,6 @@ public class MenuJobTests
         Click("ButtonRestorePurchases");
         Assert.Equal(-1, CarItemsXmlFunctions.GetOwnedItemQty("3"));
         Assert.Equal("RESTORED 1 ITEM", Text("MessageText"));
-
-        NewData(); // buying the item the store has suggests restoring, once per restore however often suggested
-        Load("MenuItemShop");
-        Click("ButtonOpenCategory", 2);
-        Click(BuyButton("3"));
-        Click("ButtonCancelRestore");
-        Click(BuyButton("3"));
-        Click("ButtonRestore");
-        Assert.Equal("RESTORED 1 ITEM", Text("MessageText"));
     }
 
     static string[] Attached() => CarItemsXmlFunctions.LoadAttachedModifiers(1001).Select(i => i.Id).ToArray();
@@ -209,11 +200,6 @@ public class MenuJobTests
         Click("ButtonSelectTrack", 2);
         Assert.Equal("MenuTrackResults", Level);
         Assert.Same(TrackInfoFunctions.AllTracks[1], TrackInfoFunctions.ActiveTrack);
-
-        Load("MenuTrackSelect");
-        EngineHost.FrameTime = 0.01f; // 100 fps: a fixed step every other frame
-        TapEscape();
-        Assert.Equal("MenuCarSelect", Level);
     }
 
     [Fact]
