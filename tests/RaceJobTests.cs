@@ -65,9 +65,7 @@ public class RaceJobTests
         Seconds(1.9f);
         Assert.Equal(3, EngineHost.LastGuiButtons.Count); // menu bar: menu, reset, track view
         Seconds(0.2f);
-        Rect reset = EngineHost.LastGuiButtons[3].ScreenRect;
-        EngineHost.Click(reset.x + reset.width / 2, reset.y + reset.height / 2);
-        Run(1);
+        TapGuiButton(3); // the off-track reset button
         Assert.Equal(Find("CarStartPosition").transform.position, car.transform.position);
 
         TapEscape();
