@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using static GameTest;
 
-/// <summary>The rules of parts, settings, controllers (job 19), formats and replays that the jobs rest on.</summary>
+/// <summary>The rules of parts, settings, controllers, formats and replays that the game rests on.</summary>
 public class RulesTests
 {
     [Fact]

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Xunit;
 using static GameTest;
 
-/// <summary>The rules of tracks, results and laps that jobs 8, 9, 11 and 12 rest on.</summary>
+/// <summary>The rules of tracks, results and laps that track select, results, lap timing and the leaderboard rest on.</summary>
 public class TrackRulesTests
 {
     [Fact]

@@ -5,13 +5,13 @@ using Xunit;
 using Object = UnityEngine.Object;
 using static GameTest;
 
-/// <summary>Jobs 10-14 and 16-18 of GAPS.md: driving, lap timing, leaderboard, track view, replay and the helpers.</summary>
-public class RaceJobTests
+/// <summary>Driving, lap timing, leaderboard, track view, replay and the helpers.</summary>
+public class RaceTests
 {
     static WheelCollider Wheel(string name) => ActiveCar.transform.FindChild("WheelColliders").FindChild(name).GetComponent<WheelCollider>();
 
     [Fact]
-    public void Job10_InputReachesTheWheelsWithTheTunedCarsParts()
+    public void InputReachesTheWheelsWithTheTunedCarsParts()
     {
         Fresh();
         Utils.SerializeToXML("/StoredData/Car1001AttachedItems.xml", new List<string> { "2" }); // brake booster
@@ -35,7 +35,7 @@ public class RaceJobTests
     }
 
     [Fact]
-    public void Job11_AFullLapIsSavedWithSectorTimesAndReplayAndRanked()
+    public void AFullLapIsSavedWithSectorTimesAndReplayAndRanked()
     {
         Fresh();
         StartTrack();
@@ -54,7 +54,7 @@ public class RaceJobTests
     }
 
     [Fact]
-    public void Job11_OffTrackResetButtonAfterTwoSecondsAndPauseMenu()
+    public void OffTrackResetButtonAfterTwoSecondsAndPauseMenu()
     {
         Fresh();
         CarController car = StartTrack();
@@ -88,7 +88,7 @@ public class RaceJobTests
     }
 
     [Fact]
-    public void Job12_SentLapIsRankedInTheOnlineTableWhichPagesBothWays()
+    public void SentLapIsRankedInTheOnlineTableWhichPagesBothWays()
     {
         Fresh();
         using var board = new Leaderboard();
@@ -111,7 +111,7 @@ public class RaceJobTests
     }
 
     [Fact]
-    public void Job13_TrackViewShowsCheckpointTimesSectorColoursAndSectorInfo()
+    public void TrackViewShowsCheckpointTimesSectorColoursAndSectorInfo()
     {
         Fresh();
         using var board = new Leaderboard();
@@ -146,7 +146,7 @@ public class RaceJobTests
     }
 
     [Fact]
-    public void Job14_ReplayDrivesTheRecordedLapWithInputOffAndSavesNoResult()
+    public void ReplayDrivesTheRecordedLapWithInputOffAndSavesNoResult()
     {
         Fresh();
         StartTrack();
@@ -173,7 +173,7 @@ public class RaceJobTests
     }
 
     [Fact]
-    public void Job16_LowFramerateMarksALowPowerDeviceAndTracksDropFoliage()
+    public void LowFramerateMarksALowPowerDeviceAndTracksDropFoliage()
     {
         Fresh();
         StartTrack();
@@ -188,7 +188,7 @@ public class RaceJobTests
     }
 
     [Fact]
-    public void Job17_CsvWriterWritesEachValueWithItsTimeWhenDestroyed()
+    public void CsvWriterWritesEachValueWithItsTimeWhenDestroyed()
     {
         string data = Fresh();
         var culture = CultureInfo.CurrentCulture;
@@ -209,7 +209,7 @@ public class RaceJobTests
     }
 
     [Fact]
-    public void Job18_StoredDataRoundTrips()
+    public void StoredDataRoundTrips()
     {
         string data = Fresh();
         var settings = new GameSettings { ControlMethod = GameSettings.ControlMethods.ScreenHalvesSteering, ControlMethodSet = true,

@@ -5,11 +5,11 @@ using Xunit;
 using Object = UnityEngine.Object;
 using static GameTest;
 
-/// <summary>Jobs 1-9 and 15 of GAPS.md: the menus, driven through the host's scenes.</summary>
-public class MenuJobTests
+/// <summary>The menus, driven through the host's scenes.</summary>
+public class MenuTests
 {
     [Fact]
-    public void Job1_MainMenuStartCountsAPlayKeepsTheFirstRunAndOpensCarSelect()
+    public void MainMenuStartCountsAPlayKeepsTheFirstRunAndOpensCarSelect()
     {
         string stats = Path.Combine(Fresh(), "StoredData", "Statistics.xml");
         Load("MenuMain");
@@ -29,7 +29,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void Job2_GameInfoShowsVersionAndDeviceAndGoesBack()
+    public void GameInfoShowsVersionAndDeviceAndGoesBack()
     {
         Fresh();
         Load("MenuMain");
@@ -41,7 +41,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void Job3_SettingsAreSavedAndTheCarAppliesThem()
+    public void SettingsAreSavedAndTheCarAppliesThem()
     {
         Fresh();
         Load("MenuMain");
@@ -62,7 +62,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void Job4_FirstRaceAsksForControlsSavesEachPickAndOkStartsThatControl()
+    public void FirstRaceAsksForControlsSavesEachPickAndOkStartsThatControl()
     {
         Fresh();
         Load("Track1");
@@ -92,7 +92,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void Job5_CarSelectBrowsesCarsShowsTunedPowerAndPlaysTuned()
+    public void CarSelectBrowsesCarsShowsTunedPowerAndPlaysTuned()
     {
         Fresh();
         Utils.SerializeToXML("/StoredData/Car1001AttachedItems.xml", new List<string> { "1" });
@@ -122,7 +122,7 @@ public class MenuJobTests
         Object.FindObjectsOfType<ShopItem>().Single(i => i.Id == itemId).transform.FindChild("ButtonBuy").GetComponent<Button>();
 
     [Fact]
-    public void Job6_ShopAddsFreeItemsBillsSkuItemsAndRestoresPurchases()
+    public void ShopAddsFreeItemsBillsSkuItemsAndRestoresPurchases()
     {
         Fresh();
         Load("MenuItemShop");
@@ -157,7 +157,7 @@ public class MenuJobTests
     static string[] Attached() => CarItemsXmlFunctions.LoadAttachedModifiers(1001).Select(i => i.Id).ToArray();
 
     [Fact]
-    public void Job7_WorkshopAttachesDetachesShowsConflictsAndGoesToStore()
+    public void WorkshopAttachesDetachesShowsConflictsAndGoesToStore()
     {
         Fresh();
         CarItemsXmlFunctions.AddOwnedItem("1");
@@ -187,7 +187,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void Job8_TrackSelectShowsLockChainAndBestTimeAndOpensResults()
+    public void TrackSelectShowsLockChainAndBestTimeAndOpensResults()
     {
         Fresh();
         TrackInfoFunctions.AllTracks[0].saveTrackTime(61234, 1);
@@ -203,7 +203,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void Job9_TrackResultsShowTitleAndLocalTableAndPlayLoadsTheTrack()
+    public void TrackResultsShowTitleAndLocalTableAndPlayLoadsTheTrack()
     {
         Fresh();
         TrackInfo track = TrackInfoFunctions.AllTracks[0];
@@ -227,7 +227,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void Job15_LoadingScreenNamesTheTrackAndSeries()
+    public void LoadingScreenNamesTheTrackAndSeries()
     {
         Fresh();
         GameStateManager.Instance.SelectedCar = CarSelector.Cars[0];
