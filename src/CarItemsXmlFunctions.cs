@@ -185,13 +185,12 @@ public static class CarItemsXmlFunctions {
         {
             foreach (string s in list)
             {
-				string idString = s;
 				CarModifierItem i = null;
                 foreach(var c in ItemCategories)
                 {
                     // Every category is searched, so an id present in two categories is added
                     // twice; ids not in the catalogue are dropped.
-                    i = c.Items.Find(obj => obj.Id == idString);
+                    i = c.Items.Find(obj => obj.Id == s);
                     if(i != null)
                     {
                         attachedItmes.Add(i);

@@ -117,8 +117,6 @@ public class CarRecorder : MonoBehaviour {
 
     void OnGUI()
     {
-        float sx = 800;
-        float sy = 480;
-        GUI.matrix = Matrix4x4.TRS(new Vector3(0, 0, 0), Quaternion.identity, new Vector3(Screen.width / sx, Screen.height / sy, 1.0f));
+        GUI.matrix = Matrix4x4.TRS(new Vector3(0, 0, 0), Quaternion.identity, new Vector3(Screen.width / UserInterface.NativeHorizontalResolution, Screen.height / UserInterface.NativeVerticalResolution, 1.0f));
     }
 }

@@ -26,8 +26,8 @@ public class ControllableTopDown : MonoBehaviour {
     private CameraPositionLimiter cameraPositionLimiter;
     void Start() {
         rigidbody.freezeRotation = true;
-        cameraManager = GameObject.Find("GeneralScriptsObject").transform.gameObject.GetComponent<CameraManager>();
-        userInterface = GameObject.Find("GeneralScriptsObject").transform.gameObject.GetComponent<UserInterface>();
+        cameraManager = GameObject.Find("GeneralScriptsObject").GetComponent<CameraManager>();
+        userInterface = GameObject.Find("GeneralScriptsObject").GetComponent<UserInterface>();
     }
 
     void FixedUpdate() {         
@@ -106,8 +106,7 @@ public class ControllableTopDown : MonoBehaviour {
              if(Input.GetTouch(0).phase == TouchPhase.Moved) {
                 if(movementEnabled && !userInterface.touchingUIControl()) {
                     Vector2 touchDeltaPosition = Input.GetTouch(0).deltaPosition;
-                    Camera theCamera = cameraManager.trackCamera;
-                    theCamera.transform.Translate(-touchDeltaPosition.x * singleFingerTouchMoveTranslationMultiplier, -touchDeltaPosition.y * singleFingerTouchMoveTranslationMultiplier, 0);
+                    cameraManager.trackCamera.transform.Translate(-touchDeltaPosition.x * singleFingerTouchMoveTranslationMultiplier, -touchDeltaPosition.y * singleFingerTouchMoveTranslationMultiplier, 0);
                 }
             } 
          }else if(Input.touchCount >= 2) {

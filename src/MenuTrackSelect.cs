@@ -53,7 +53,7 @@ public class MenuTrackSelect : MonoBehaviour {
 
         // Each held step moves a tenth of one item's share of the scroll range, e.g. 8 tracks give
         // 1/8/10 = 0.0125 per fixed step. Zero children would divide by zero.
-        float scrollPositionChange = 1f / (float)itemPanel.transform.childCount / 10f;
+        float scrollPositionChange = 1f / itemPanel.childCount / 10f;
 
         // Runs in FixedUpdate, so scroll speed follows the fixed timestep and not the frame rate.
         if (RightArrow.gameObject.activeSelf && RightArrow.GetComponent<InputButton>().Pressed) {

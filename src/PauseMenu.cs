@@ -14,8 +14,8 @@ public class PauseMenu : MonoBehaviour {
     public Button CloseBtn, RestartBtn, TrackSelectBtn, SettingsBtn;
 
 	void Start () {
-        trackManager = GameObject.Find("GeneralScriptsObject").GetComponent<TrackManager>() as TrackManager;
-        ui = GameObject.Find("GeneralScriptsObject").GetComponent<UserInterface>() as UserInterface;
+        trackManager = GameObject.Find("GeneralScriptsObject").GetComponent<TrackManager>();
+        ui = GameObject.Find("GeneralScriptsObject").GetComponent<UserInterface>();
         CloseBtn.onClick.AddListener(() => { closeMenuClick(); });
         RestartBtn.onClick.AddListener(() => { restartRaceClick(); });
         TrackSelectBtn.onClick.AddListener(() => { trackSelectClick(); });

@@ -13,8 +13,8 @@ public class PauseReplayMenu : MonoBehaviour
 
     void Start()
     {
-        trackManager = GameObject.Find("GeneralScriptsObject").GetComponent<TrackManager>() as TrackManager;
-        ui = GameObject.Find("GeneralScriptsObject").GetComponent<UserInterface>() as UserInterface;
+        trackManager = GameObject.Find("GeneralScriptsObject").GetComponent<TrackManager>();
+        ui = GameObject.Find("GeneralScriptsObject").GetComponent<UserInterface>();
         CloseBtn.onClick.AddListener(() => { closeMenuClick(); });
         RestartBtn.onClick.AddListener(() => { restartReplayClick(); });
         TrackSelectBtn.onClick.AddListener(() => { trackSelectClick(); });

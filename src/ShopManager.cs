@@ -148,7 +148,7 @@ public class ShopManager : MonoBehaviour
 			LeftArrow.gameObject.SetActive(false);
 		}
 
-		float scrollAmount = (1f/ itemPanel.transform.childCount) / 5f;
+		float scrollAmount = (1f/ itemPanel.childCount) / 5f;
 
 		if(RightArrow.gameObject.activeSelf && RightArrow.GetComponent<InputButton>().Pressed)
 		{
@@ -184,7 +184,7 @@ public class ShopManager : MonoBehaviour
 	{
 		waitingPanel.SetActive(false);
 		List<CarModifierItem> allItems = new List<CarModifierItem>();
-		allItems.AddRange(CarItemsXmlFunctions.ItemCategories.SelectMany(obj => obj.Items).ToList<CarModifierItem>());
+		allItems.AddRange(CarItemsXmlFunctions.ItemCategories.SelectMany(obj => obj.Items));
 
 		foreach(var currentSku in skus)
 		{
@@ -396,7 +396,7 @@ public class ShopManager : MonoBehaviour
 	public static List<string> GetAllItemSKUs()
 	{
 		List<CarModifierItem> allItems = new List<CarModifierItem>();
-		allItems.AddRange(CarItemsXmlFunctions.ItemCategories.SelectMany(obj => obj.Items).ToList<CarModifierItem>());
+		allItems.AddRange(CarItemsXmlFunctions.ItemCategories.SelectMany(obj => obj.Items));
 
 		Debug.Log("all items " + allItems.Count);
 
@@ -405,7 +405,7 @@ public class ShopManager : MonoBehaviour
 	public static CarModifierItem GetItemBySKU(string itemSKU)
 	{
 		List<CarModifierItem> allItems = new List<CarModifierItem>();
-		allItems.AddRange(CarItemsXmlFunctions.ItemCategories.SelectMany(obj => obj.Items).ToList<CarModifierItem>());
+		allItems.AddRange(CarItemsXmlFunctions.ItemCategories.SelectMany(obj => obj.Items));
 
 		return allItems.Find(obj => obj.SKU == itemSKU || obj.IosSKU == itemSKU);
 	}

@@ -43,8 +43,7 @@ public class SpeedMeter : MonoBehaviour {
 	private void rotateToPosition(float degs) {
 
 		Vector3 newRot = needle.transform.localRotation.eulerAngles;
-		float newZ = needleZeroAngle - degs;
-		newRot.z = newZ;
+		newRot.z = needleZeroAngle - degs;
 
 		Quaternion quat = needle.transform.rotation;
 		quat.eulerAngles = newRot;

@@ -320,17 +320,15 @@ public class TrackInfo
 
         foreach (SectorResult result in sectorResults)
         {
-            SectorResult newResult = result;
+            SectorResult existingResult = existingResults.Find(obj => obj.CarId == result.CarId && obj.SectorId == result.SectorId);
 
-            SectorResult existingResult = existingResults.Find(obj => obj.CarId == newResult.CarId && obj.SectorId == newResult.SectorId);
-
-            if (existingResult != null && existingResult.SectorTime <= newResult.SectorTime)
+            if (existingResult != null && existingResult.SectorTime <= result.SectorTime)
             {
                 newResults.Add(existingResult);
             }
             else
             {
-                newResults.Add(newResult);
+                newResults.Add(result);
             }
 
             if (existingResult != null)

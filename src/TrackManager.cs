@@ -232,8 +232,7 @@ public class TrackManager : MonoBehaviour
 
     public void resetAllCheckpointVisitedStatuses()
     {
-        // The GetComponent here returns the same components that getCheckpoints already found.
-        List<TrackCheckpoint> checkpoints = getCheckpoints().Select(obj => obj.GetComponent<TrackCheckpoint>()).ToList();
+        List<TrackCheckpoint> checkpoints = getCheckpoints();
 
         foreach (TrackCheckpoint checkpoint in checkpoints)
         {
@@ -331,20 +330,20 @@ public class TrackManager : MonoBehaviour
     {
         if (lastCarTrail != null)
         {
-            Color alphaZero = lastCarTrail.GetComponent<TrailRenderer>().material.color;
+            Color trailColor = lastCarTrail.GetComponent<TrailRenderer>().material.color;
 
             if (visible)
             {
-                alphaZero.a = 1;
+                trailColor.a = 1;
                 lastCarTrailVisible = true;
             }
             else
             {
-                alphaZero.a = 0;
+                trailColor.a = 0;
                 lastCarTrailVisible = false;
             }
 
-            lastCarTrail.GetComponent<TrailRenderer>().material.SetColor("_Color", alphaZero);
+            lastCarTrail.GetComponent<TrailRenderer>().material.SetColor("_Color", trailColor);
         }
     }
 

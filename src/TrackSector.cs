@@ -138,10 +138,10 @@ public class TrackSector {
             }
         }
 
-        int[] All = new int[2];
-        All[0] = startVertexIndex;
-        All[1] = endVertexIndex;
+        int[] indices = new int[2];
+        indices[0] = startVertexIndex;
+        indices[1] = endVertexIndex;
 
-        return All;
+        return indices;
     }
 }

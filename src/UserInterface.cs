@@ -157,11 +157,11 @@ public class UserInterface : MonoBehaviour {
             steeringHelpUIObject.SetActive(false);
         }
 
-        //Here we find out the native dimensions by calculating the aspect ratio and multiply by NativeHorizontalResolution
-        float nativeHorizontalResolution2 = (float)Screen.height / (float)Screen.width;
-        float NativeVerticalResolution2 = 1280 * nativeHorizontalResolution2;
+        //The menu bars are laid out 1280 wide: here we find the height for that width by calculating the aspect ratio
+        float aspectRatio = (float)Screen.height / (float)Screen.width;
+        float menuBarVerticalResolution = 1280 * aspectRatio;
         GUI.matrix = Matrix4x4.TRS(new Vector3(0, 0, 0), Quaternion.identity,
-                              new Vector3(Screen.width / 1280f, Screen.height / NativeVerticalResolution2, 1));
+                              new Vector3(Screen.width / 1280f, Screen.height / menuBarVerticalResolution, 1));
 
         if (buttonBarVisible) {
             mainMenu.DrawGUI();

@@ -39,9 +39,9 @@ public static class Utils {
 
         XmlSerializer ser = new XmlSerializer(typeof(T));
         if (File.Exists(Application.persistentDataPath + path)) {
-            using (FileStream sr = File.Open(Application.persistentDataPath + path, FileMode.Open)) {
-                using (StreamReader sw = new StreamReader(sr, XMLEncoding)) {
-                    using (XmlTextReader reader = new XmlTextReader(sw)) {
+            using (FileStream stream = File.Open(Application.persistentDataPath + path, FileMode.Open)) {
+                using (StreamReader streamReader = new StreamReader(stream, XMLEncoding)) {
+                    using (XmlTextReader reader = new XmlTextReader(streamReader)) {
                         // With no resolver, the reader does not fetch external DTDs or entities
                         // while reading.
                         reader.XmlResolver = null;
@@ -240,8 +240,6 @@ public static class Utils {
     /// gives DateTime.MinValue.
     /// </summary>
     public static DateTime ParseSQLDateTime(string time) {
-        string dateFormat = "dd.MM.yyyy HH:mm";
-
         DateTime outTime;
         if (!DateTime.TryParseExact(time, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out outTime)) {
             outTime = new DateTime();

@@ -64,15 +64,13 @@ public static class UtilsIOS
     /// Writes to path exactly as given, not under persistentDataPath as Utils.SerializeToXML does.
     /// </summary>
     public static void SerializeSettings(string path, GameSettings obj) {
-        GameSettings gs = new GameSettings();
-        XmlSerializer ser = new XmlSerializer(gs.GetType());
         Debug.Log("Serializing GameSettings iOS");
 
         if (!File.Exists(path)) {
             Directory.CreateDirectory(Path.GetDirectoryName(path));
         }
 
-        XmlSerializer serializer = new XmlSerializer(gs.GetType());
+        XmlSerializer serializer = new XmlSerializer(typeof(GameSettings));
         Debug.Log("Serializer created");
         
         using (StreamWriter sw = new StreamWriter(path, false, Utils.XMLEncoding)) {
@@ -138,9 +136,9 @@ public static class UtilsIOS
         XElement root = xmlDoc.Root;
 
         foreach (string item in obj) {
-            var ownedItem = new XElement("attached_item");
-            ownedItem.Value = item;
-            root.Add(ownedItem); 
+            var attachedItem = new XElement("attached_item");
+            attachedItem.Value = item;
+            root.Add(attachedItem); 
         }
 
         Utils.saveXML(path, xmlDoc, true);
@@ -152,8 +150,8 @@ public static class UtilsIOS
 
         XDocument xmlDoc = Utils.loadXML(path);
         // A missing or unreadable file gives an empty list.
-        IEnumerable<XElement> ownedItems = xmlDoc.Descendants("attached_item");
-        foreach (var element in ownedItems) {
+        IEnumerable<XElement> attachedItems = xmlDoc.Descendants("attached_item");
+        foreach (var element in attachedItems) {
             loadedItems.Add(element.Value);
         }
         return loadedItems;
